@@ -80,9 +80,8 @@ namespace GOSyncUtils
 
                     if (thread != null)
                     {
-                        // Only these exact states count. A worker blocked in a sleep or wait
-                        // reports WaitSleepJoin and is treated as idle.
-                        if (thread.ThreadState == ThreadState.Running || thread.ThreadState == ThreadState.Unstarted)
+                        // A worker counts while it is alive, also when it sleeps or waits.
+                        if (thread.IsAlive)
                         {
                             threadsWorking = true;
                         }
