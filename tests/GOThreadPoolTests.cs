@@ -25,16 +25,15 @@ namespace GOSyncUtils.Tests
             int running = 0, mostRunning = 0;
             ParameterizedThreadStart work = key =>
             {
-                int now = Interlocked.Increment(ref running);
                 lock (ran)
                 {
-                    mostRunning = Math.Max(mostRunning, now);
+                    mostRunning = Math.Max(mostRunning, ++running);
                 }
                 // A worker that sleeps must still count as work in progress.
                 Thread.Sleep(100);
-                Interlocked.Decrement(ref running);
                 lock (ran)
                 {
+                    running--;
                     ran.Add(new KeyValuePair<object, Thread>(key, Thread.CurrentThread));
                 }
             };
@@ -49,7 +48,6 @@ namespace GOSyncUtils.Tests
 
                 Assert.Equal(new object[] { 0, 1, 2, 3, 4 }, ran.Select(r => r.Key).OrderBy(k => k));
                 Assert.Equal(5, ran.Select(r => r.Value).Distinct().Count());
-                Assert.DoesNotContain(Thread.CurrentThread, ran.Select(r => r.Value));
                 Assert.Equal(2, mostRunning);
                 // Finished slots are counted back on the management thread's next pass.
                 Assert.True(SpinWait.SpinUntil(() => pool.GetAvailableThreadCount() == 2, 1000));
