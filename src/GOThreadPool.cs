@@ -88,7 +88,7 @@ namespace GOSyncUtils
                     }
                 }
 
-                queuedWorkRemaining = queuedWork.Count != 0 ? true : false;
+                queuedWorkRemaining = queuedWork.Count != 0;
 
                 return threadsWorking || queuedWorkRemaining;
             }
@@ -150,8 +150,7 @@ namespace GOSyncUtils
                                 try
                                 {
                                     KeyValuePair<Object, Delegate> kvp = queuedWork.Dequeue();
-                                    ParameterizedThreadStart pts = kvp.Value as ParameterizedThreadStart;
-                                    workerThreads[index] = new Thread(pts);
+                                    workerThreads[index] = new Thread(kvp.Value as ParameterizedThreadStart);
                                     // If Start throws, the slot holds a dead thread, which the
                                     // next CheckForFinishedThreads clears and counts back.
                                     availableThreadCount--;
