@@ -18,11 +18,11 @@ namespace GOSyncUtils
 		public static DialogResult InputBox (string title, string promptText,
 			ref string value, int xpos, int ypos)
 		{
-			System.Windows.Forms.Form form = new System.Windows.Forms.Form();
-			System.Windows.Forms.Label label = new System.Windows.Forms.Label();
-			System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
-			System.Windows.Forms.Button buttonOk = new System.Windows.Forms.Button();
-			System.Windows.Forms.Button buttonCancel = new System.Windows.Forms.Button();
+			Form form = new Form();
+			Label label = new Label();
+			TextBox textBox = new TextBox();
+			Button buttonOk = new Button();
+			Button buttonCancel = new Button();
 			try
 			{
 				form.FormBorderStyle = FormBorderStyle.None;
@@ -47,12 +47,9 @@ namespace GOSyncUtils
 				buttonCancel.DialogResult = DialogResult.Cancel;
 				buttonCancel.TabIndex = 4;
 
-				// This size is overwritten below. The dialog ends up 248 by 80, which still fits
-				// the buttons (48 + 24 = 72).
-				form.ClientSize = new Size(246, 88);
 				form.Location = new Point(xpos, ypos);
 				form.Controls.AddRange(new Control[] {label,  textBox,  buttonOk,  buttonCancel});
-				form.ClientSize = new System.Drawing.Size(248, 80);
+				form.ClientSize = new Size(248, 80);
 				form.AcceptButton = buttonOk;
 				form.CancelButton = buttonCancel;
 				// Manual is required for Location (xpos, ypos) to take effect; other start
@@ -68,10 +65,6 @@ namespace GOSyncUtils
 				value = textBox.Text;
 				return dialogResult;
 			}
-			catch (Exception) {
-				throw;
-            }
-
 			finally
 			{
                 // ShowDialog does not dispose the form when it closes, so every control is
